@@ -66,8 +66,8 @@ public static class Scene
     private static GameObject Object(string name, Vector3 position, Transform parent = null)
     {
         var obj = new GameObject(name);
+        obj.transform.position = position;
         obj.transform.parent = parent;
-        obj.transform.position = (parent ? parent.position : Vector3.zero) + position;
         return obj;
     }
 

@@ -31,7 +31,10 @@ public class LTDescr
         return this;
     }
 
-    public LTDescr setEase(LeanTweenType type) => setEase(p => p * p * p);
+    internal static float InCubic(float p) => p * p * p;
+    internal static float OutCubic(float p) => 1 - InCubic(1 - p);
+
+    public LTDescr setEase(LeanTweenType type) => setEase(InCubic);
 
     internal LTDescr setEase(Func<float, float> ease)
     {
@@ -81,5 +84,5 @@ public static class GameObjectTweenExtensions
 
     public static void MoveBy(this GameObject target, Vector3 amount, float time, float delay, EaseType ease) =>
         LeanTween.Move(target, amount, time, delay)
-            .setEase(ease == EaseType.easeInCubic ? p => p * p * p : p => 1 - (1 - p) * (1 - p) * (1 - p));
+            .setEase(ease == EaseType.easeInCubic ? LTDescr.InCubic : LTDescr.OutCubic);
 }
