@@ -83,6 +83,7 @@ public class PathGenerator : MonoBehaviour {
 
         // The gem is placed at the tile's final height, before the tile is dropped below.
         spawnPos.y = StartPos.y;
+        spawnPos += new Vector3(onLeft * extraGapBetweenBlocks, 0, extraGapBetweenBlocks);
 
         if (Random.Range(0.0f, 1f) < this.spawnDiamondProbability)
         {
@@ -90,7 +91,7 @@ public class PathGenerator : MonoBehaviour {
         }
 
         // The tile starts 20 units low, and MoveAdd raises it 20 units over 0.5 s.
-        spawnPos += new Vector3(onLeft * extraGapBetweenBlocks, -20, extraGapBetweenBlocks);
+        spawnPos += new Vector3(0, -20, 0);
 
         obj.transform.localScale = SingleBlockPrefab.transform.localScale;
         obj.transform.rotation = Quaternion.Euler(0,45,0);

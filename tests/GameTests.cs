@@ -12,12 +12,13 @@ public class GameTests
     static UIManager UI => UIManager.instance;
     static Vector3 Tile(int i) => Path.BlockObjects.ElementAt(i).transform.position;
 
-    /// <summary>The program's scene, loaded as the start loads it, with a saved best and a gem chance.</summary>
-    static void Load(int best = 0, float gems = 0)
+    /// <summary>The program's scene, loaded as the start loads it, with a saved best, a gem chance and a gap.</summary>
+    static void Load(int best = 0, float gems = 0, float gap = 0)
     {
         Scene.Build();
         PlayerPrefs.SetInt(UIManager.HighScoreSavePath, best);
         Path.spawnDiamondProbability = gems;
+        Path.extraGapBetweenBlocks = gap;
         Scene.Run(0.2f);
     }
 
@@ -208,19 +209,22 @@ public class GameTests
     }
 
     [Fact]
-    public void AGemSinksWithItsTile()
+    public void AGemSinksWithItsTileWithOrWithoutAGap()
     {
-        Load(gems: 1);
-        Scene.Run(0.5f);
-        var gem = Path.DiamondObjects.First.Value;
-        var tile = Path.BlockObjects.First.Next.Value;
-        Ball.transform.position += new Vector3(0, 0, Scene.TileSize * 2);
-        Scene.Run(0.4f);
-        Assert.True(tile.transform.position.y < Scene.TileHeight - 1);
-        Assert.Equal(Path.diamondSpawnPosOffset.y, gem.transform.position.y - tile.transform.position.y, 3);
-        Scene.Run(0.5f);
-        Assert.True(gem == null && tile == null);
-        Assert.DoesNotContain(gem, Path.DiamondObjects);
+        foreach (var gap in new[] { 0f, 2f })
+        {
+            Load(gems: 1, gap: gap);
+            Scene.Run(0.5f);
+            var gem = Path.DiamondObjects.First.Value;
+            var tile = Path.BlockObjects.First.Next.Value;
+            Ball.transform.position += new Vector3(0, 0, Scene.TileSize * 2);
+            Scene.Run(0.4f);
+            Assert.True(tile.transform.position.y < Scene.TileHeight - 1);
+            Assert.InRange((gem.transform.position - tile.transform.position - Path.diamondSpawnPosOffset).sqrMagnitude, 0, 1e-6f);
+            Scene.Run(0.5f);
+            Assert.True(gem == null && tile == null);
+            Assert.DoesNotContain(gem, Path.DiamondObjects);
+        }
     }
 
     [Fact]
