@@ -56,7 +56,7 @@ public class PathGenerator : MonoBehaviour {
 
     private void SpawnDiamond(Vector3 basePos)
     {
-        GameObject diamond = Instantiate(this.DiamondPrefab, basePos + this.diamondSpawnPosOffset, Quaternion.identity) as GameObject;
+        GameObject diamond = Instantiate(this.DiamondPrefab, basePos + this.diamondSpawnPosOffset, Quaternion.identity);
         this.DiamondObjects.AddLast(diamond);
     }
 
@@ -76,7 +76,7 @@ public class PathGenerator : MonoBehaviour {
             onLeft = -1 * onLeft;
             spawnPos = BlockObjects.Count > 0 ? BlockObjects.Last.Value.transform.position : StartPos;
             spawnPos += new Vector3(
-                    SingleBlockPrefab.transform.localScale.x * Mathf.Sqrt(2) / 2 * 1f * onLeft,
+                    SingleBlockPrefab.transform.localScale.x * Mathf.Sqrt(2) / 2 * onLeft,
                     0, 
                     SingleBlockPrefab.transform.localScale.z * Mathf.Sqrt(2) / 2);
         }

@@ -11,8 +11,7 @@ namespace UltimateFracturing
         /// </summary>
         public static int ComputeHull( GameObject gameObject, FracturedObject fracturedObject )
         {
-            int nMaxTrianglesInOut = 0;
-            return nMaxTrianglesInOut;
+            return 0;
         }
 
         /// <summary>
