@@ -95,7 +95,7 @@ public class BallMovementDG : MonoBehaviour
         {
             if(c && c.name.Contains("Diamond") && c.gameObject && c.gameObject.transform.parent && c.gameObject.transform.parent.GetComponentInChildren<FracturedObject>())
             {
-                c.gameObject.transform.parent.GetComponentInChildren<FracturedObject>().Explode(transform.position, 10f);
+                c.gameObject.transform.parent.GetComponentInChildren<FracturedObject>().Explode(transform.position, explosionForce);
             }
         }
     }
